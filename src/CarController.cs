@@ -346,12 +346,12 @@ public class CarController : MonoBehaviour
 	{
 		// this creates the wheel rotation -- convert from RPM to local degrees per frame rotation
 		float	fDegrees = 360 * Time.deltaTime;  //  # of degrees to rotate in a second
-		// This is the wheel collider RPM divided by 360*deltaTime, not multiplied. At 60 fps
-		// deltaTime is about 0.0167, so 600 rpm gives 600/6 = 100 degrees per frame.
-		mptWheelFL.Rotate(mpWCollWheelFL.rpm / fDegrees, 0, 0);
-		mptWheelFR.Rotate(mpWCollWheelFR.rpm / fDegrees, 0, 0);
-		mptWheelRL.Rotate(mpWCollWheelRL.rpm / fDegrees, 0, 0);
-		mptWheelRR.Rotate(mpWCollWheelRR.rpm / fDegrees, 0, 0);
+		// rpm / 60 turns a second, each turn 360*deltaTime degrees this frame: at 60 fps 600 rpm
+		// gives 10 * 6 = 60 degrees per frame.
+		mptWheelFL.Rotate(mpWCollWheelFL.rpm / 60 * fDegrees, 0, 0);
+		mptWheelFR.Rotate(mpWCollWheelFR.rpm / 60 * fDegrees, 0, 0);
+		mptWheelRL.Rotate(mpWCollWheelRL.rpm / 60 * fDegrees, 0, 0);
+		mptWheelRR.Rotate(mpWCollWheelRR.rpm / 60 * fDegrees, 0, 0);
 		
 		// and this just steers the wheels
 		// need to do this extra rotation around z axis because the default Unity objs used are exported rotated 90º on the y axis relative to the UnityEditor's world coord,
