@@ -44,15 +44,16 @@ public class Game
 		mpGObjSkidSound = MakePrefab("SkidSound");
 		mpMatSkid.name = "SkidMark";
 
-		mapCarCtrls[0] = MakeCar(1, -4, false, false, 0, new float[] {0.2f, 0.4f, 0.6f, 0.8f, 1.0f}, "rear-wheel drive, front steering");
-		mapCarCtrls[1] = MakeCar(2, 0, true, false, 0, new float[0], "front-wheel drive, front steering");
-		mapCarCtrls[2] = MakeCar(3, 4, false, true, 90, new float[0], "rear-wheel drive, four-wheel steering");
-		mapCarCtrls[0].mbPlayerControlEnabled = true;
-
+		// the camera comes before the cars, so a car switched to lays out its HUD in the same frame
 		GameObject pGObjCamera = new GameObject("Camera");
 		pGObjCamera.AddComponent<Camera>();
 		mpCarCamera = pGObjCamera.AddComponent<CarCamera>();
 		mpCarCamera.maCarCtrlPossibleTargets = mapCarCtrls;
+
+		mapCarCtrls[0] = MakeCar(1, -4, false, false, 0, new float[] {0.2f, 0.4f, 0.6f, 0.8f, 1.0f}, "rear-wheel drive, front steering");
+		mapCarCtrls[1] = MakeCar(2, 0, true, false, 0, new float[0], "front-wheel drive, front steering");
+		mapCarCtrls[2] = MakeCar(3, 4, false, true, 90, new float[0], "rear-wheel drive, four-wheel steering");
+		mapCarCtrls[0].mbPlayerControlEnabled = true;
 
 		mpGTextControls = MakeText("Controls");
 		mpGTextControls.gameObject.AddComponent<OnScreenControls>();
