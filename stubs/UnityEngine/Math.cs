@@ -104,12 +104,11 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// The GUI's matrix: the GUI only turns about points, so a turn and a shift are all it keeps.
+	/// The GUI's matrix: nothing is drawn here, so only its turn, in degrees, is kept.
 	/// </summary>
 	public struct Matrix4x4
 	{
 		internal float mfTurn;
-		internal Vector2 mvShift;
 	}
 
 	/// <summary>

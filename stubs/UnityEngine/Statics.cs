@@ -100,13 +100,7 @@ namespace UnityEngine
 	{
 		public static void RotateAroundPivot(float fAngle, Vector2 vPivot)
 		{
-			// turn the matrix, and what it shifts, about the pivot
-			double dRadians = fAngle * Math.PI / 180;
-			float fCos = (float)Math.Cos(dRadians);
-			float fSin = (float)Math.Sin(dRadians);
-			float fX = GUI.matrix.mvShift.x - vPivot.x;
-			float fY = GUI.matrix.mvShift.y - vPivot.y;
-			GUI.matrix.mvShift = new Vector2(fX * fCos - fY * fSin + vPivot.x, fX * fSin + fY * fCos + vPivot.y);
+			// where the pivot puts things is not kept, only the turn
 			GUI.matrix.mfTurn += fAngle;
 		}
 	}
