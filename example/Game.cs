@@ -164,6 +164,13 @@ public class Game
 
 	public CarController FollowedCar() { return mpCarCamera.GetCurTargetCarController(); }
 
+	public WheelCollider[] Wheels(CarController pCar) { return new WheelCollider[] {pCar.mpWCollWheelFL, pCar.mpWCollWheelFR, pCar.mpWCollWheelRL, pCar.mpWCollWheelRR}; }
+
+	public string TailLight(CarController pCar) { return pCar.mpGObjTailLightObject.renderer.material.mainTexture.name; }
+
+	// how many objects of that name the scene holds
+	public int Count(string sName) { return Host.mapGObjs.FindAll(p => p.name == sName).Count; }
+
 	public void Frames(int iNum)
 	{
 		for (int iFrame = 0; iFrame < iNum; iFrame++)
@@ -198,10 +205,9 @@ public class Game
 		}
 		else if (sCommand == "station")
 		{
-			WheelCollider[] apWheels = {pCar.mpWCollWheelFL, pCar.mpWCollWheelFR, pCar.mpWCollWheelRL, pCar.mpWCollWheelRR};
 			for (int iFrame = 0; iFrame < iNum; iFrame++)
 			{
-				foreach (WheelCollider pWheel in apWheels)
+				foreach (WheelCollider pWheel in Wheels(pCar))
 				{
 					Host.Queue(mpGObjStation, "OnTriggerStay", pWheel);
 				}
@@ -263,15 +269,13 @@ public class Game
 	public string Status()
 	{
 		CarController pCar = FollowedCar();
-		int iMarks = Host.mapGObjs.FindAll(p => p.name == "Mark").Count;
-		int iSparks = Host.mapGObjs.FindAll(p => p.name == mpGObjSpark.name + "(Clone)").Count;
 		List<string> asDrawn = Host.mapDrawn.ConvertAll(p => p.mpTexture.name + "@" + p.mfTurn.ToString("F2", CultureInfo.InvariantCulture));
 		return string.Format(CultureInfo.InvariantCulture,
 			"frame={0} car={1} z={2:F2} speed={3:F2} odo={4:F2} fuel={5:F3} tail={6} pitch={7:F2} fov={8:F2} marks={9} sparks={10} score=\"{11}\" details=\"{12}\" hud={13}",
 			Host.miFrameCount, pCar.name, pCar.transform.position.z, pCar.mfCurrentSpeed,
 			pCar.miCurOdometerWholeNumber + pCar.mfCurOdometerFraction / 100.0, pCar.mfCurGallonsGasInTank,
-			pCar.mpGObjTailLightObject.renderer.material.mainTexture.name, pCar.audio.pitch,
-			mpCarCamera.camera.fieldOfView, iMarks, iSparks, mpGTextScore.text, mpGTextDetails.text, string.Join(",", asDrawn));
+			TailLight(pCar), pCar.audio.pitch,
+			mpCarCamera.camera.fieldOfView, Count("Mark"), Count(mpGObjSpark.name + "(Clone)"), mpGTextScore.text, mpGTextDetails.text, string.Join(",", asDrawn));
 	}
 
 	public static void Main()

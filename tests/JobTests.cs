@@ -35,7 +35,7 @@ public class JobTests : SceneTest
 		Hold("Vertical", 1, 50);
 		Host.SetInput("Vertical", 0);
 		Hold("HandBrake", 1, 1);
-		foreach (WheelCollider pWheel in new[] {mpCar.mpWCollWheelFL, mpCar.mpWCollWheelFR, mpCar.mpWCollWheelRL, mpCar.mpWCollWheelRR})
+		foreach (WheelCollider pWheel in mpGame.Wheels(mpCar))
 		{
 			Assert.Equal(100, pWheel.brakeTorque);
 			Assert.Equal(0, pWheel.motorTorque);
@@ -73,12 +73,12 @@ public class JobTests : SceneTest
 	[Fact]
 	public void TailLights()
 	{
-		Assert.Equal("TailLightIdle", mpCar.mpGObjTailLightObject.renderer.material.mainTexture.name);
+		Assert.Equal("TailLightIdle", mpGame.TailLight(mpCar));
 		Hold("HandBrake", 1, 1);
-		Assert.Equal("TailLightBrake", mpCar.mpGObjTailLightObject.renderer.material.mainTexture.name);
+		Assert.Equal("TailLightBrake", mpGame.TailLight(mpCar));
 		Host.SetInput("HandBrake", 0);
 		Hold("Vertical", -1, 20);
-		Assert.Equal("TailLightReverse", mpCar.mpGObjTailLightObject.renderer.material.mainTexture.name);
+		Assert.Equal("TailLightReverse", mpGame.TailLight(mpCar));
 	}
 
 	[Fact]
@@ -113,7 +113,7 @@ public class JobTests : SceneTest
 	public void CollisionEffects()
 	{
 		mpGame.Run("crash");
-		Assert.Equal(2, Count("Spark(Clone)"));
+		Assert.Equal(2, mpGame.Count("Spark(Clone)"));
 		Assert.Equal(2, Host.mapGObjs.Count(p => p.name == "CollSound(Clone)" && p.transform.parent == mpCar.transform));
 	}
 
@@ -167,9 +167,9 @@ public class JobTests : SceneTest
 	public void Skids()
 	{
 		Hold("Vertical", 1, 10);
-		Assert.Equal(20, Count("Mark"));
+		Assert.Equal(20, mpGame.Count("Mark"));
 		// a sound every fourth frame a drive wheel
-		Assert.Equal(6, Count("SkidSound(Clone)"));
+		Assert.Equal(6, mpGame.Count("SkidSound(Clone)"));
 		Assert.True(mpCar.mpWCollWheelRL.GetComponent<SkidWheelCollider>().mpGObjEmitSmoke.particleEmitter.emit);
 	}
 }

@@ -8,8 +8,6 @@ using Xunit;
 /// </summary>
 public class RuleTests : SceneTest
 {
-	private string TailLight() { return mpCar.mpGObjTailLightObject.renderer.material.mainTexture.name; }
-
 	[Fact]
 	public void PowerIsCutUnderOneAndUnderATenthOfAGallonAndAtTheSpeedCap()
 	{
@@ -33,7 +31,7 @@ public class RuleTests : SceneTest
 	{
 		Hold("Vertical", 1, 50);
 		Hold("Vertical", -1, 1);
-		foreach (WheelCollider pWheel in new[] {mpCar.mpWCollWheelFL, mpCar.mpWCollWheelFR, mpCar.mpWCollWheelRL, mpCar.mpWCollWheelRR})
+		foreach (WheelCollider pWheel in mpGame.Wheels(mpCar))
 		{
 			Assert.Equal(75, pWheel.brakeTorque);
 			Assert.Equal(0, pWheel.motorTorque);
@@ -92,15 +90,15 @@ public class RuleTests : SceneTest
 	{
 		Hold("Vertical", -1, 20);
 		Hold("HandBrake", 1, 1);
-		Assert.Equal("TailLightBrake", TailLight());
+		Assert.Equal("TailLightBrake", mpGame.TailLight(mpCar));
 		Host.SetInput("HandBrake", 0);
 		Hold("Vertical", -1, 20);
 		Hold("Vertical", 1, 1);
-		Assert.Equal("TailLightBrake", TailLight());
+		Assert.Equal("TailLightBrake", mpGame.TailLight(mpCar));
 		Hold("Vertical", 1, 100);
-		Assert.Equal("TailLightIdle", TailLight());
+		Assert.Equal("TailLightIdle", mpGame.TailLight(mpCar));
 		Hold("Vertical", -1, 1);
-		Assert.Equal("TailLightBrake", TailLight());
+		Assert.Equal("TailLightBrake", mpGame.TailLight(mpCar));
 	}
 
 	[Fact]
@@ -138,12 +136,12 @@ public class RuleTests : SceneTest
 	{
 		mpGame = new Game();
 		mpGame.Run("crash");
-		Assert.Equal(0, Count("Spark(Clone)"));
+		Assert.Equal(0, mpGame.Count("Spark(Clone)"));
 		mpGame.Run("r");
 		mpGame.Run("crash");
-		Assert.Equal(0, Count("Spark(Clone)"));
+		Assert.Equal(0, mpGame.Count("Spark(Clone)"));
 		mpGame.Run("crash");
-		Assert.Equal(2, Count("Spark(Clone)"));
+		Assert.Equal(2, mpGame.Count("Spark(Clone)"));
 	}
 
 	[Fact]
@@ -205,12 +203,12 @@ public class RuleTests : SceneTest
 		Hold("Vertical", 1, 1);
 		Host.SetInput("Vertical", 0);
 		mpGame.Frames(95);
-		Assert.Equal(2, Count("Spark(Clone)"));
+		Assert.Equal(2, mpGame.Count("Spark(Clone)"));
 		mpGame.Frames(10);
-		Assert.Equal(0, Count("Spark(Clone)"));
+		Assert.Equal(0, mpGame.Count("Spark(Clone)"));
 		mpGame.Frames(880);
-		Assert.Equal(2, Count("Mark"));
+		Assert.Equal(2, mpGame.Count("Mark"));
 		mpGame.Frames(20);
-		Assert.Equal(0, Count("Mark"));
+		Assert.Equal(0, mpGame.Count("Mark"));
 	}
 }

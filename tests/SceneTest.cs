@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -25,6 +24,4 @@ public class SceneTest
 		Host.SetInput(sInput, fValue);
 		mpGame.Frames(iFrames);
 	}
-
-	protected int Count(string sName) { return Host.mapGObjs.Count(p => p.name == sName); }
 }

@@ -92,7 +92,8 @@ namespace UnityEngine
 			}
 			sHit.collider = Host.mpCollGround;
 			sHit.point = new Vector3(vCentre.x, 0, vCentre.z);
-			float fSpeed = mpBody == null ? 0 : mpBody.mfSpeed;
+			Rigidbody pBody = mpBody;
+			float fSpeed = pBody == null ? 0 : pBody.mfSpeed;
 			sHit.sidewaysSlip = (float)Math.Abs(steerAngle * Math.PI / 180) * fSpeed / sidewaysFriction.stiffness;
 			return true;
 		}
