@@ -22,6 +22,11 @@ public class SkidDestoryTimer : UnityEngine.MonoBehaviour {
       // Strictly greater, so with the 2 s default the object lasts a little past 2 s, until the
       // first frame after that.
       if (mfTotalObjLifeTimeInSecs > mfDestoryDelaySecs) {
+        // a skid mark's mesh is made at run time and does not go with its object
+        UnityEngine.MeshFilter pMeshFilter = GetComponent<UnityEngine.MeshFilter>();
+        if (pMeshFilter) {
+          Destroy(pMeshFilter.mesh);
+        }
         Destroy(gameObject);
       }
     }

@@ -201,6 +201,7 @@ public class RuleTests : SceneTest
 	{
 		mpGame.Run("crash");
 		Hold("Vertical", 1, 1);
+		Mesh pMesh = Host.mapGObjs.First(p => p.name == "Mark").GetComponent<MeshFilter>().mesh;
 		Host.SetInput("Vertical", 0);
 		mpGame.Frames(95);
 		Assert.Equal(2, mpGame.Count("Spark(Clone)"));
@@ -210,5 +211,7 @@ public class RuleTests : SceneTest
 		Assert.Equal(2, mpGame.Count("Mark"));
 		mpGame.Frames(20);
 		Assert.Equal(0, mpGame.Count("Mark"));
+		// the mark's mesh goes with it
+		Assert.False(pMesh);
 	}
 }

@@ -36,7 +36,7 @@ namespace UnityEngine
 		public static List<Drawn> mapDrawn = new List<Drawn>();
 		public static Collider mpCollGround;  // the flat ground at y = 0
 		public static int miFrameCount;
-		internal static List<GameObject> mapDestroyed = new List<GameObject>();
+		internal static List<Object> mapDestroyed = new List<Object>();
 		private static List<Message> mapMessages = new List<Message>();
 
 		public static void Empty()
@@ -123,13 +123,17 @@ namespace UnityEngine
 			GUI.matrix = new Matrix4x4();
 			SendAll("OnGUI");
 
-			foreach (GameObject pGObj in mapDestroyed)
+			foreach (Object pObj in mapDestroyed)
 			{
-				mapGObjs.Remove(pGObj);
-				pGObj.mbDestroyed = true;
-				foreach (Component pComp in pGObj.mapComps)
+				pObj.mbDestroyed = true;
+				GameObject pGObj = pObj as GameObject;
+				if (pGObj != null)
 				{
-					pComp.mbDestroyed = true;
+					mapGObjs.Remove(pGObj);
+					foreach (Component pComp in pGObj.mapComps)
+					{
+						pComp.mbDestroyed = true;
+					}
 				}
 			}
 			mapDestroyed.Clear();

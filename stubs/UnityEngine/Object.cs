@@ -44,7 +44,7 @@ namespace UnityEngine
 		public static void Destroy(Object pObj)
 		{
 			// goes at the end of the frame
-			Host.mapDestroyed.Add((GameObject)pObj);
+			Host.mapDestroyed.Add(pObj);
 		}
 	}
 
