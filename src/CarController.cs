@@ -512,17 +512,21 @@ public class CarController : MonoBehaviour
 		// Brakes -- release all brakes if the hand brake or acceleration button isn't down
 		if (!Input.GetButton ("Vertical") || !mbPlayerControlEnabled)
 		{
-			// Actually use the brakes here
+			// Actually use the brakes here, with the motor off so it does not drive against them
 			if (mbIsFrontWheelDrive)
 			{
 				mpWCollWheelFR.brakeTorque = mfBrakeTorque;
 				mpWCollWheelFL.brakeTorque = mfBrakeTorque;
+				mpWCollWheelFR.motorTorque = 0;
+				mpWCollWheelFL.motorTorque = 0;
 			}
 
 			if (mbIsRearWheelDrive)
 			{
 				mpWCollWheelRR.brakeTorque = mfBrakeTorque;
 				mpWCollWheelRL.brakeTorque = mfBrakeTorque;
+				mpWCollWheelRR.motorTorque = 0;
+				mpWCollWheelRL.motorTorque = 0;
 			}
 		}
 		else

@@ -18,6 +18,7 @@ public class JobTests : SceneTest
 		Hold("Vertical", 0, 1);
 		Assert.Equal(60, mpCar.mpWCollWheelRL.brakeTorque);
 		Assert.Equal(60, mpCar.mpWCollWheelRR.brakeTorque);
+		Assert.Equal(0, mpCar.mpWCollWheelRL.motorTorque + mpCar.mpWCollWheelRR.motorTorque);
 	}
 
 	[Fact]
