@@ -315,6 +315,8 @@ public class CarController : MonoBehaviour
 		CopyTransform(this.transform, mpGObjSpawn.transform);
         
 		mfCurrentSpeed = 0;
+		rigidbody.velocity = Vector3.zero;
+		rigidbody.angularVelocity = Vector3.zero;
 		mbHandBrakeOn = false;
 		// Clearing this flag means sparks and sounds stay suppressed until all four wheels touch
 		// the ground again after the reset.

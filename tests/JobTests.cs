@@ -98,6 +98,7 @@ public class JobTests : SceneTest
 		mpGame.Run("r");
 		Assert.Equal(0, mpCar.transform.position.z);
 		Assert.Equal(0, mpCar.mfCurrentSpeed);
+		Assert.Equal(0, mpCar.rigidbody.velocity.magnitude);
 	}
 
 	[Fact]

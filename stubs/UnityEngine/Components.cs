@@ -9,7 +9,13 @@ namespace UnityEngine
 		internal float mfSpeed;
 
 		public Vector3 centerOfMass;
-		public Vector3 velocity { get { return transform.rotation * Vector3.forward * mfSpeed; } }
+		public Vector3 angularVelocity;  // kept only: nothing here turns a body
+		public Vector3 velocity
+		{
+			get { return transform.rotation * Vector3.forward * mfSpeed; }
+			// only the part along the body's forward is kept
+			set { mfSpeed = transform.InverseTransformDirection(value).z; }
+		}
 	}
 
 	/// <summary>

@@ -26,6 +26,7 @@ namespace UnityEngine
 		public Vector3(float fX, float fY, float fZ) { x = fX; y = fY; z = fZ; }
 
 		public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
+		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
