@@ -233,9 +233,9 @@ public class CarController : MonoBehaviour
 	
 	void		InitCenterOfMass()
 	{
-		// Only the Y of the centre of mass is moved, to the world-space height of mptCenterOfMass;
-		// X and Z keep the rigidbody's own values.
-		rigidbody.centerOfMass = new Vector3(rigidbody.centerOfMass.x, mptCenterOfMass.position.y, rigidbody.centerOfMass.z);
+		// Only the Y of the centre of mass is moved, to the height of mptCenterOfMass in the car's
+		// own space; X and Z keep the rigidbody's own values.
+		rigidbody.centerOfMass = new Vector3(rigidbody.centerOfMass.x, transform.InverseTransformDirection(mptCenterOfMass.position - transform.position).y, rigidbody.centerOfMass.z);
 	}
 
 	private void		InitWheelFrictionDefaults()

@@ -116,6 +116,15 @@ public class RuleTests : SceneTest
 	}
 
 	[Fact]
+	public void CentreOfMassIsTheMarkersHeightInTheCarsOwnSpace()
+	{
+		mpGame = new Game();
+		mpGame.mapCarCtrls[0].transform.position = new Vector3(-4, 10, 0);
+		mpGame.Frames(1);
+		Assert.Equal(0.3f, mpGame.mapCarCtrls[0].rigidbody.centerOfMass.y, 4);
+	}
+
+	[Fact]
 	public void DroppingBelowMinus50RespawnsAtTheSpawnPose()
 	{
 		mpCar.transform.position = new Vector3(-4, -60, 30);
