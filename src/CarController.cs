@@ -487,11 +487,11 @@ public class CarController : MonoBehaviour
 				mfOdometerChange = fFractionConsumed * 100;  // [counter/frame] = [counter/mile] * [miles/sec] * deltaT [sec])
 				
 				// The fraction drains in odometer units (hundredths of a mile), not gallons. Each
-				// time it drops below zero it is refilled by mfMPG and 1/mfMPG gallon is removed.
+				// time it drops below zero it is refilled by a mile (100) and 1/mfMPG gallon is removed.
 				mfCurFractionGasInTank -= mfOdometerChange;
 				if (mfCurFractionGasInTank < 0)
 				{
-					mfCurFractionGasInTank += mfMPG;
+					mfCurFractionGasInTank += 100;
 					mfCurGallonsGasInTank -= (1 / mfMPG);
 				}
 			}
@@ -940,7 +940,7 @@ public class CarController : MonoBehaviour
 	private void SetGasTankAsFull()
 	{
 		mfCurGallonsGasInTank = mfMaxGallonsGasInTank;
-		mfCurFractionGasInTank = mfMPG;
+		mfCurFractionGasInTank = 100;
 	}
 	
 	public bool	AddGasToTank(float fGallons)

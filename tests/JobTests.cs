@@ -51,9 +51,10 @@ public class JobTests : SceneTest
 	[Fact]
 	public void FuelAndOdometer()
 	{
-		mpGame.Run("up 200");
-		Assert.True(mpCar.mfCurOdometerFraction > 21);
-		Assert.True(mpCar.mfCurGallonsGasInTank < 5);
+		mpGame.Run("up 600");
+		Assert.True(mpCar.mfCurOdometerFraction > 41);
+		// 1/20 gallon a mile: the tank's first hundredth of a mile takes one, the next is a mile on
+		Assert.Equal(4.95f, mpCar.mfCurGallonsGasInTank, 4);
 	}
 
 	[Fact]

@@ -58,7 +58,7 @@ public class RuleTests : SceneTest
 		mpCar.mfCurGallonsGasInTank = 11.999f;
 		mpGame.Run("station 1");
 		Assert.Equal(12, mpCar.mfCurGallonsGasInTank);
-		Assert.Equal(mpCar.mfMPG, mpCar.mfCurFractionGasInTank);
+		Assert.Equal(100, mpCar.mfCurFractionGasInTank);
 
 		mpCar.mfCurGallonsGasInTank = 5;
 		Hold("Vertical", 1, 20);
