@@ -162,7 +162,7 @@ public class CarCamera : MonoBehaviour
 		float	fCurAngleYAxis = transform.position.y;  // because that's what I want dampened here
 
 		// Dampen the rotation in the XZ plane
-		float	fXZPlaneRotationAngle = Mathf.LerpAngle(fCurAngleXZPlane, fTargetAngleXZPlane, mfDampHeight * Time.deltaTime);
+		float	fXZPlaneRotationAngle = Mathf.LerpAngle(fCurAngleXZPlane, fTargetAngleXZPlane, mfDampRotation * Time.deltaTime);
 
 		// Dampen the position of the rotation in the y axis
 		float	fNewPosYAxis = Mathf.LerpAngle(fCurAngleYAxis, fTargetHeightYAxis, mfDampHeight * Time.deltaTime);
