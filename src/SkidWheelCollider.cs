@@ -33,7 +33,7 @@ public class SkidWheelCollider : UnityEngine.MonoBehaviour {
 	private void Update () {
 		UnityEngine.WheelHit myWheelHit;
 		UnityEngine.WheelCollider myWheelCollider =
-			transform.GetComponent<UnityEngine.WheelCollider>() as UnityEngine.WheelCollider;
+			transform.GetComponent<UnityEngine.WheelCollider>();
 		myWheelCollider.GetGroundHit(out myWheelHit);
 		mfCurFrictionValue = UnityEngine.Mathf.Abs(myWheelHit.sidewaysSlip);
 		// create skid meshes and sounds
@@ -80,8 +80,7 @@ public class SkidWheelCollider : UnityEngine.MonoBehaviour {
 				float mfRoadHeight = 0.1f; // distance above the ground for the skid mark
 				
 				// get rotation for skid marks
-				UnityEngine.Vector3 temp = transform.eulerAngles;
-				UnityEngine.Quaternion	vecOrientationFrontAndRightOfWheel	=	UnityEngine.Quaternion.Euler(temp.x, transform.eulerAngles.y, transform.eulerAngles.z);
+				UnityEngine.Quaternion	vecOrientationFrontAndRightOfWheel	=	UnityEngine.Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, transform.eulerAngles.z);
 
 				// get vertecies for mesh
 				if (!mbIsSkidding) {
