@@ -43,13 +43,13 @@ public class SkidWheelCollider : UnityEngine.MonoBehaviour {
 
 	// create skid sounds for the wheel if skidding
 	private void UpdateCreateSkidSounds (UnityEngine.WheelCollider pWheelCollider, UnityEngine.WheelHit pWheelHit) {
-		float mfCarRPMWheelSpeed = pWheelCollider.rpm;
+		float fCarRPMWheelSpeed = pWheelCollider.rpm;
 		if (pWheelHit.collider) {
 			// The cooldown keeps dropping below zero even while airborne, so the first skid after
 			// landing sounds at once.
 			if (mfSoundWaiting <= 0) {   
 				if (mfCurFrictionValue >= mfSkidAtFrictionValue ||
-				    (mbIsDriveWheel && mpCarController.IsPeelingOut(mfCarRPMWheelSpeed))) {
+				    (mbIsDriveWheel && mpCarController.IsPeelingOut(fCarRPMWheelSpeed))) {
 					// instantiate a wheel skid sound
 					UnityEngine.Object.Instantiate(mpGObjSkidSound, pWheelHit.point, UnityEngine.Quaternion.identity);
 					mfSoundWaiting = 1;
@@ -61,34 +61,34 @@ public class SkidWheelCollider : UnityEngine.MonoBehaviour {
 
 	// create new visible skid meshes for the wheel
 	void UpdateCreateSkidMesh (UnityEngine.WheelCollider pWheelCollider, UnityEngine.WheelHit pWheelHit) {
-		float mfCarRPMWheelSpeed = pWheelCollider.rpm;
+		float fCarRPMWheelSpeed = pWheelCollider.rpm;
 		if (pWheelHit.collider) {
 			// Same test as the sound, so a new mark object is made every frame the wheel skids,
 			// each destroyed after 20 s.
 			if (mfCurFrictionValue >= mfSkidAtFrictionValue ||
-				(mbIsDriveWheel && mpCarController.IsPeelingOut(mfCarRPMWheelSpeed))) {
+				(mbIsDriveWheel && mpCarController.IsPeelingOut(fCarRPMWheelSpeed))) {
 				// Create a new Gameobject named Mark
 				UnityEngine.GameObject pNewGObjMark = new UnityEngine.GameObject("Mark");
 				// Add mesh components to the Mark Gameobject
-				UnityEngine.MeshFilter mf = pNewGObjMark.AddComponent<UnityEngine.MeshFilter>();
-				UnityEngine.MeshRenderer mr = pNewGObjMark.AddComponent<UnityEngine.MeshRenderer>();
+				UnityEngine.MeshFilter pMeshFilter = pNewGObjMark.AddComponent<UnityEngine.MeshFilter>();
+				UnityEngine.MeshRenderer pMeshRenderer = pNewGObjMark.AddComponent<UnityEngine.MeshRenderer>();
 				UnityEngine.Mesh lastMesh = new UnityEngine.Mesh();
 				
 				// init mesh params
 				UnityEngine.Vector3[] avCurVertFrontOfWheelInWorldSpace = new UnityEngine.Vector3[4];
 				int[] anIndiciesOfAvCurVertToDraw = new int[6];
-				float mfRoadHeight = 0.1f; // distance above the ground for the skid mark
+				float fRoadHeight = 0.1f; // distance above the ground for the skid mark
 				
 				// get rotation for skid marks
-				UnityEngine.Quaternion	vecOrientationFrontAndRightOfWheel	=	UnityEngine.Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, transform.eulerAngles.z);
+				UnityEngine.Quaternion	qOrientationFrontAndRightOfWheel	=	UnityEngine.Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, transform.eulerAngles.z);
 
 				// get vertecies for mesh
 				if (!mbIsSkidding) {
 					mbIsSkidding = true;
 					// start new skid mark
 					// use hit point for near verts
-					avCurVertFrontOfWheelInWorldSpace[0] = pWheelHit.point + vecOrientationFrontAndRightOfWheel * new UnityEngine.Vector3(mfSkidMarkWidth, mfRoadHeight,0);
-					avCurVertFrontOfWheelInWorldSpace[1] = pWheelHit.point + vecOrientationFrontAndRightOfWheel * new UnityEngine.Vector3(-mfSkidMarkWidth, mfRoadHeight,0);
+					avCurVertFrontOfWheelInWorldSpace[0] = pWheelHit.point + qOrientationFrontAndRightOfWheel * new UnityEngine.Vector3(mfSkidMarkWidth, fRoadHeight,0);
+					avCurVertFrontOfWheelInWorldSpace[1] = pWheelHit.point + qOrientationFrontAndRightOfWheel * new UnityEngine.Vector3(-mfSkidMarkWidth, fRoadHeight,0);
 				} else {
 					// continue existing skid mark
 					// use last verts for near verts
@@ -98,8 +98,8 @@ public class SkidWheelCollider : UnityEngine.MonoBehaviour {
 				
 				// generate verts for new quad
 				// use hit point for far verts
-				avCurVertFrontOfWheelInWorldSpace[2] = pWheelHit.point + vecOrientationFrontAndRightOfWheel * new UnityEngine.Vector3(-mfSkidMarkWidth, mfRoadHeight,0);
-				avCurVertFrontOfWheelInWorldSpace[3] = pWheelHit.point + vecOrientationFrontAndRightOfWheel * new UnityEngine.Vector3(mfSkidMarkWidth, mfRoadHeight,0);
+				avCurVertFrontOfWheelInWorldSpace[2] = pWheelHit.point + qOrientationFrontAndRightOfWheel * new UnityEngine.Vector3(-mfSkidMarkWidth, fRoadHeight,0);
+				avCurVertFrontOfWheelInWorldSpace[3] = pWheelHit.point + qOrientationFrontAndRightOfWheel * new UnityEngine.Vector3(mfSkidMarkWidth, fRoadHeight,0);
 				// save last verts for next iteration
 				mpavLastPos[0] = avCurVertFrontOfWheelInWorldSpace[2];
 				mpavLastPos[1] = avCurVertFrontOfWheelInWorldSpace[3];
@@ -128,8 +128,8 @@ public class SkidWheelCollider : UnityEngine.MonoBehaviour {
 				lastMesh.uv		=	lastUV;
 
 				// assign generated mesh to mesh filter and renderer
-				mf.mesh	=	lastMesh;
-				mr.material = mpMatSkid; // assign our skid material
+				pMeshFilter.mesh	=	lastMesh;
+				pMeshRenderer.material = mpMatSkid; // assign our skid material
 
 				// destroy mark gameobject after 20 seconds
 				SkidDestoryTimer scriptSkidDestoryTimer = pNewGObjMark.AddComponent("SkidDestoryTimer") as SkidDestoryTimer;
