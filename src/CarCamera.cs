@@ -157,15 +157,14 @@ public class CarCamera : MonoBehaviour
 
 		//Keep the current angle to ease between rotations.
 		float	fCurAngleXZPlane = transform.eulerAngles.y;  // don't use the "RotationAngle" member var's value that gets refreshed by the Update() method!
-		// This is a height in world units, not an angle, even though it is eased with LerpAngle on
-		// the following lines.
-		float	fCurAngleYAxis = transform.position.y;  // because that's what I want dampened here
+		// a height in world units, though it is eased with LerpAngle below
+		float	fCurHeightYAxis = transform.position.y;  // because that's what I want dampened here
 
 		// Dampen the rotation in the XZ plane
 		float	fXZPlaneRotationAngle = Mathf.LerpAngle(fCurAngleXZPlane, fTargetAngleXZPlane, mfDampRotation * Time.deltaTime);
 
 		// Dampen the position of the rotation in the y axis
-		float	fNewPosYAxis = Mathf.LerpAngle(fCurAngleYAxis, fTargetHeightYAxis, mfDampHeight * Time.deltaTime);
+		float	fNewPosYAxis = Mathf.LerpAngle(fCurHeightYAxis, fTargetHeightYAxis, mfDampHeight * Time.deltaTime);
 		
 		// Convert the angle into a rotation, by which we then reposition the camera.
 		Quaternion currentRotation = Quaternion.Euler(0, fXZPlaneRotationAngle, 0);
