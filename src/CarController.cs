@@ -449,11 +449,11 @@ public class CarController : MonoBehaviour
 			// (the Testarossa is slightly different, interestingly since the car in the 1990s Outrun is really the Lamborghini Diablo, at 48 mph is ticks at 100 hz, at 96 mph at 200 hz and 144 mph at 300 hz)
 
 			// so convert our mph current speed to hz as per Outrun
-			float	fOdometerFractionsPerSecond = mfCurrentSpeed / 60.0f / 60.0f * Time.deltaTime;  // [miles/sec] = [miles/hr] / 60 [sec/min] / 60 [min/hr] * deltaTime [sec])
+			float	fMilesThisFrame = mfCurrentSpeed / 60.0f / 60.0f * Time.deltaTime;  // [miles/sec] = [miles/hr] / 60 [sec/min] / 60 [min/hr] * deltaTime [sec])
 			
 			// The fraction is in hundredths of a mile. At 60 mph with a 1/60 s frame: 60/3600/60 *
 			// 100 is about 0.028 per frame.
-			mfOdometerChange = fOdometerFractionsPerSecond * 100;  // [counter/frame] = [counter/mile] * [miles/sec] * deltaT [sec])
+			mfOdometerChange = fMilesThisFrame * 100;  // [counter/frame] = [counter/mile] * [miles/sec] * deltaT [sec])
 
 			mfCurOdometerFraction += mfOdometerChange;
 			// Only one whole mile is carried per frame; this holds because a single frame's change
@@ -482,9 +482,9 @@ public class CarController : MonoBehaviour
 			{  // we have gas, don't exceed this level
 				
 				// miles per hour -> miles per second to deltaTime (same as rapid odometer calcs)
-				float	fFractionConsumed = mfCurrentSpeed / 60.0f / 60.0f * Time.deltaTime;  // [miles/sec] = [miles/hr] / 60 [sec/min] / 60 [min/hr] * deltaTime [sec])
+				float	fMilesThisFrame = mfCurrentSpeed / 60.0f / 60.0f * Time.deltaTime;  // [miles/sec] = [miles/hr] / 60 [sec/min] / 60 [min/hr] * deltaTime [sec])
 				
-				mfOdometerChange = fFractionConsumed * 100;  // [counter/frame] = [counter/mile] * [miles/sec] * deltaT [sec])
+				mfOdometerChange = fMilesThisFrame * 100;  // [counter/frame] = [counter/mile] * [miles/sec] * deltaT [sec])
 				
 				// The fraction drains in odometer units (hundredths of a mile), not gallons. Each
 				// time it drops below zero it is refilled by a mile (100) and 1/mfMPG gallon is removed.
