@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One short test a job of shared/jobs.md, each on the start's own scene.
+/// One short test for each thing a player does, each on the start's own scene.
 /// </summary>
 public class JobTests : SceneTest
 {
